@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Animators;
 using Assets.Scripts.Controllers.Common;
-using Assets.Scripts.Items;
 using UnityEngine;
 
 /// <summary>

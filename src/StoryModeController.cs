@@ -2,7 +2,6 @@ using Assets.Scripts.Animators;
 using Assets.Scripts.Controllers.Common;
 using Assets.Scripts.Controllers.Game;
 using Assets.Scripts.Controllers.Interface;
-using Assets.Scripts.Controllers.Input;
 using UnityEngine;
 
 /// <summary>

@@ -1,0 +1,6 @@
+// Stand-in for the GoKit tween library's loop types.
+public enum GoLoopType
+{
+    RestartFromBeginning,
+    PingPong
+}
