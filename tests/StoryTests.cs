@@ -1,5 +1,4 @@
 using Assets.Scripts.Controllers.Common;
-using Assets.Scripts.Controllers.Interface;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -153,6 +152,46 @@ public class StoryTests : TestBase
                 Assert.False(string.IsNullOrEmpty(dialog.TranslatedCharacterName), dialog.SmartLocalizationKey);
             }
         }
+        Assert.DoesNotContain("EXCEPTION", Output);
+        Assert.DoesNotContain("ERROR", Output);
+    }
+
+    /// <summary>Plays a level as its designer solved it: each designer stamp toggled, turned,
+    /// dragged to its cell and used; then Finish and the game over window's Play.</summary>
+    private void PlayAsDesigned(int level)
+    {
+        Run("wait 5");
+        var stamps = MapController.Instance.Stamps;
+        foreach (var d in LevelScene.DesignerStamps(level))
+        {
+            int toggle = stamps.IndexOf(d.Stamp) + 1;
+            Run("toggle GameBoardWindowController Stamp" + toggle + "ToggleButton Stamp" + toggle + "_OnToggle", "wait 0.5");
+            for (int r = 0; r < d.Rotation / 90; r++) Run("send GameBoardWindowController RotateRightButton_OnClick", "wait 0.5");
+            Run("drag " + d.X + " " + d.Y, "wait 0.5",
+                "send StampsController UseStampButton_OnDown", "send StampsController UseStampButton_OnClick", "wait 2");
+        }
+        Run("send GameBoardWindowController FinishButton_OnClick", "wait 3");
+        Assert.Equal(level, Saved("LastCompletedLevel"));
+        Run("send GameOverWindowController PlayButton_OnClick", "wait 3");
+    }
+
+    [Fact]
+    public void PlayOnAFreshStartLeadsThroughStory1AndTwoLevelsToStory2AndLevel3()
+    {
+        Host.Start("MainMenu");
+        Run("wait 1", "send MainMenuWindowController PlayButton_OnClick", "wait 2");
+        Assert.Equal("Story 1", Scene);
+
+        Run(Next, "wait 2", Next, "wait 3");
+        Assert.Equal("Level 1", Scene);
+        PlayAsDesigned(1);
+        Assert.Equal("Level 2", Scene);
+        PlayAsDesigned(2);
+        Assert.Equal("Story 2", Scene);
+
+        Run("wait 1", Next, "wait 2", Next, "wait 3");
+        Assert.Equal("Level 3", Scene);
+        Assert.Equal(2, Saved("LastCompletedStory"));
         Assert.DoesNotContain("EXCEPTION", Output);
         Assert.DoesNotContain("ERROR", Output);
     }

@@ -99,7 +99,7 @@ public static class StoryScene
         var bar = storyMode.TextBarAnchor.transform;
         storyMode.StoryTextMesh = SceneBuilder.Add<tk2dTextMesh>("StoryTextMesh", bar);
         storyMode.SpeakerTextMesh = SceneBuilder.Add<tk2dTextMesh>("SpeakerTextMesh", bar);
-        storyMode.SpeakerTextMesh.transform.localPosition = new Vector3(-4f, 1.2f, -1f);
+        storyMode.SpeakerTextMesh.transform.localPosition = new Vector3(0f, 1.2f, -1f);
         storyMode.DialogFill = SceneBuilder.Add<tk2dSprite>("DialogFill", bar);
         storyMode.DialogFrame = SceneBuilder.Add<tk2dSprite>("DialogFrame", bar);
 

@@ -241,6 +241,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName)
         {
             Engine.DestroyAll();
+            GUI.Labels.Clear();
             _active = new Scene { name = sceneName };
             bool built = true;
             Engine.Build(() => built = SceneBuilder != null && SceneBuilder(sceneName));
