@@ -130,6 +130,8 @@ public static class Host
     /// <summary>Drags the stamp onto a board cell: the drag item moves to the cell's tile.</summary>
     private static void Drag(int col, int row)
     {
+        var stamps = Object.FindObjectOfType<StampsController>();
+        if (!stamps || !stamps.CurrentStamp) throw new ArgumentException("no stamp chosen: the stamp is not on the board");
         var tile = MapController.Instance.GetMapTile(col, row);
         StampsController.Instance.StampDragItem.DragTo(new Vector3(tile.transform.position.x, tile.transform.position.y,
             StampsController.Instance.StampDragItem.transform.localPosition.z));
@@ -159,6 +161,27 @@ public static class Host
             }
             Console.WriteLine("moves: " + map.Moves + ", undos: " + map.Undos + ", progress: " + map.GetMapProgress().ToString("P0", CultureInfo.InvariantCulture));
         }
+        var stamps = Object.FindObjectOfType<StampsController>();
+        if (stamps && stamps.CurrentStamp)
+            Console.WriteLine("stamp: " + stamps.CurrentStamp.StampType + " at " + stamps.StampPosition + ", rotation " + stamps.CurrentStamp.Rotation);
+        var hint = stamps ? stamps.StampHintSprite : null;
+        if (map && hint && hint.gameObject.activeInHierarchy)
+        {
+            int cell = Array.FindIndex(map.MapTiles, t => t && (Vector2)t.transform.position == (Vector2)hint.transform.position);
+            Console.WriteLine("hint: " + hint.CurrentSpriteName + " at (" + cell % map.SizeX + ", " + cell / map.SizeX + "), rotation " + Math.Round(-hint.transform.localEulerAngles.z + 360) % 360);
+        }
+        var board = GameBoardWindowController.Instance;
+        if (map && board && board.IsShown)
+            Console.WriteLine("buttons:" + (board.BottomBarAnchor.AnchorOffsetPixels.y > 0 ? " stamps" : "") + (board.FinishButtonAnchor.AnchorOffsetPixels.y > 0 ? " finish" : "")
+                + (board.UndoButton.gameObject.activeSelf ? " undo" : "") + (board.HelpButton.transform.localPosition.y < 0.5f ? " help" : ""));
+        foreach (var tutorial in Object.FindObjectsOfType<TutorialController>())
+        {
+            var indicator = tutorial.ButtonIndicator;
+            var target = tutorial.GetType().GetFields().Where(f => f.FieldType == typeof(GameObject)).FirstOrDefault(f =>
+                indicator.gameObject.activeInHierarchy && Math.Abs(((GameObject)f.GetValue(tutorial)).transform.position.x - indicator.transform.position.x) < 0.01f);
+            Console.WriteLine("tutorial: " + tutorial.GetType().Name + ", pointing at " + (target == null ? "nothing" : target.Name));
+        }
+        Console.WriteLine("music: " + (AudioController.LastMusic ?? "none") + (AudioController.IsPaused ? " (paused)" : ""));
         Console.WriteLine("volume: " + string.Join(", ", new[] { "Music", "SFX", "Spring", "Summer", "Autumn", "Winter" }
             .Select(c => c + "=" + AudioController.GetCategoryVolume(c).ToString("0.##", CultureInfo.InvariantCulture))));
     }

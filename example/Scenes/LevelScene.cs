@@ -45,7 +45,7 @@ public static class LevelScene
 
         var analytics = Add<SeasonsAnalyticsController>("Analytics");
         analytics.GoogleAnalytics = analytics.gameObject.AddComponent<GoogleAnalyticsV4>();
-        Add<Purchaser>("Purchaser");
+        var purchaser = Add<Purchaser>("Purchaser");
 
         // The map: controller settings, then the board as the editor's generator makes it.
         var map = Add<MapController>("Map");
@@ -103,14 +103,14 @@ public static class LevelScene
         Window<PauseWindowController>(ui.transform);
         Window<GameOverWindowController>(ui.transform);
         Window<HelpUsRateWindowController>(ui.transform);
-        Window<GameDonateWindowController>(ui.transform);
+        Window<GameDonateWindowController>(ui.transform, purchaser);
 
         var stamps = Add<StampsController>("Stamps");
         stamps.Stamps = Enumerable.Range(0, 9).Select(i =>
         {
             var stamp = Add<Stamp>("Stamp" + (i + 1), stamps.transform);
             stamp.StampType = (Stamps)i;
-            stamp.Mask = Shapes[i];
+            stamp.Mask = Shapes[i].Select(row => row.ToArray()).ToArray();
             return stamp;
         }).ToList();
         stamps.StampDragItem = Add<tk2dUIDragItem>("StampDragItem", stamps.transform);
@@ -191,9 +191,11 @@ public static class LevelScene
         return mask;
     }
 
-    private static T Window<T>(Transform ui) where T : InterfaceWindowController
+    private static T Window<T>(Transform ui, Purchaser purchaser = null) where T : InterfaceWindowController
     {
-        var window = Fill(Add<T>(typeof(T).Name.Replace("Controller", ""), ui));
+        var window = Add<T>(typeof(T).Name.Replace("Controller", ""), ui);
+        if (window is DonateWindowController donate) donate.Purchaser = purchaser;
+        Fill(window);
         window.WindowPivotStartPosition = new Vector3(0, -20, 0);
         window.WindowPivotEndPosition = Vector3.zero;
         return window;
@@ -212,7 +214,7 @@ public static class LevelScene
 
         var top = board.TopBarAnchor.transform;
         board.MovesLabel = Add<tk2dTextMesh>("MovesLabel", top);
-        board.ScreenInfo = Add<tk2dTextMesh>("ScreenInfo", board.transform);
+        board.ScreenInfo = Add<tk2dTextMesh>("ScreenInfo", ui); // the caption shows over the rewind, before the window opens
         Add<tk2dUIUpDownButton>("PauseButton", top);
         board.UndoButton = Add<tk2dUIUpDownButton>("UndoButton", top);
         board.HelpButton = Add<tk2dUIUpDownButton>("HelpButton", top);
