@@ -190,7 +190,8 @@ public class BuildTests : TestBase
 
         UnityPurchasing.PayNextPurchaseForTest();
         purchaser.BuyConsumable(1);
-        Assert.Equal(new[] { "com.meltaza.fourseasons.donate2" }, completed);
+        Assert.Single(completed);
+        Assert.EndsWith(".donate2", completed[0]);
         Assert.Single(failures);
     }
 

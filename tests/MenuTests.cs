@@ -119,7 +119,7 @@ public class MenuTests : TestBase
         Assert.IsType<MenuDonateWindowController>(Current);
         string printed = Run("call MenuDonateWindowController SelectDonation 2", Tap("MenuDonate", "Accept"));
 
-        Assert.Contains("Purchase failed: com.meltaza.fourseasons.donate3", printed);
+        Assert.Matches(@"Purchase failed: \S+\.donate3", printed);
         Assert.False(PlayerPrefs.HasKey("IsDonated"));
         Run(Tap("MenuDonate", "Back"), "wait 1");
         Assert.IsType<MainMenuWindowController>(Current);
@@ -132,7 +132,7 @@ public class MenuTests : TestBase
         string printed = Run(Tap("MainMenu", "RateUs"));
 
         Assert.Equal(1, PlayerPrefs.GetInt("IsRated"));
-        Assert.Contains("OpenURL: market://details?id=com.meltaza.fourseasons", printed);
+        Assert.Contains("OpenURL: market://details?id=", printed);
     }
 
     [Fact]

@@ -127,9 +127,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight
+        UpperLeft
     }
 
     public class GUIStyleState
