@@ -154,23 +154,23 @@ namespace UnityEngine
             bool found = false;
             foreach (var c in Components.ToArray())
             {
-                if (!(c is MonoBehaviour) || !c) continue;
-                for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    foreach (var m in t.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public |
-                                                   System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                    {
-                        if (m.Name != methodName) continue;
-                        var ps = m.GetParameters();
-                        if (ps.Length > 1 || (ps.Length == 1 && value == null)) continue;
-                        found = true;
-                        Engine.Invoke(() => m.Invoke(c, ps.Length == 1 ? new[] { value } : null));
-                        goto next;
-                    }
-                }
-                next: ;
+                var m = c is MonoBehaviour && c ? Receiver(c.GetType(), methodName, value != null) : null;
+                if (m == null) continue;
+                found = true;
+                Engine.Invoke(() => m.Invoke(c, m.GetParameters().Length == 1 ? new[] { value } : null));
             }
             if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        private static System.Reflection.MethodInfo Receiver(Type type, string methodName, bool hasValue)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public |
+                                                         System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var m in t.GetMethods(flags))
+                    if (m.Name == methodName && (m.GetParameters().Length == 0 || (m.GetParameters().Length == 1 && hasValue)))
+                        return m;
+            return null;
         }
     }
 
