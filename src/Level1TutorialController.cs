@@ -374,10 +374,6 @@ public class Level1TutorialController : TutorialController
     /// </param>
     private void StampsController_UseStampButtonClicked(Stamps stamp)
     {
-        // Step 3 is marked before the checks, so the step 3 branch below never runs from this
-        // handler.
-        _isStep3Completed = true;
-
         if (!_isStep1Completed)
         {
             ShowButtonIndicator(StampToggleButton, Sides.Top);
@@ -390,6 +386,8 @@ public class Level1TutorialController : TutorialController
             AnimateSlide();
             return;
         }
+
+        _isStep3Completed = true;
 
         if (!_isStep3Completed)
         {

@@ -477,9 +477,6 @@ public class MainLevelController : MonoBehaviour
 
         StampsController.Instance.HideStamp();
         StampsController.Instance.StampSprite.gameObject.SetActive(false);
-        // The stamp collider shrinks by 2 on x and y each time help is pressed, and nothing here
-        // grows it back.
-        StampsController.Instance.StampSprite.boxCollider.size -= new Vector3(2f, 2f, 0f);
 
         GameBoardWindowController.Instance.Stamp1ToggleButton.IsOn = false;
         GameBoardWindowController.Instance.Stamp2ToggleButton.IsOn = false;

@@ -133,7 +133,7 @@ public class TutorialController : MonoBehaviour
 
     protected virtual void GameBoardWindowController_WindowShown()
     {
-        ShowTutorial();
+        if (!IsCompleted) ShowTutorial();
     }
 
     protected virtual void GameBoardWindowController_RotateButtonClicked() { }

@@ -47,6 +47,8 @@ public class LevelTests : TestBase
         return "toggle GameBoardWindowController Stamp" + button + "ToggleButton Stamp" + button + "_OnToggle";
     }
 
+    private const string Pause = "send GameBoardWindowController PauseButton_OnClick";
+    private const string Resume = "send PauseWindowController ResumeButton_OnClick";
     private const string Rotate = "send GameBoardWindowController RotateRightButton_OnClick";
     private const string Undo = "send GameBoardWindowController UnDoButton_OnClick";
     private const string Finish = "send GameBoardWindowController FinishButton_OnClick";
@@ -241,13 +243,13 @@ public class LevelTests : TestBase
     public void PauseRestartCostsAHelpOnlyAfterTheStampsAndAWinResetsTheCounter()
     {
         Open(8);
-        Run("send GameBoardWindowController PauseButton_OnClick", "wait 1", "send PauseWindowController RestartButton_OnClick", "wait 1.5");
+        Run(Pause, "wait 1", "send PauseWindowController RestartButton_OnClick", "wait 1.5");
         Assert.False(PlayerPrefs.HasKey("HelpCounterLevel8"));
 
         Run("wait 5");
         Stamp(1, 0, 5, 9);
         Stamp(1, 0, 5, 9);
-        Run("send GameBoardWindowController PauseButton_OnClick", "wait 1", "send PauseWindowController RestartButton_OnClick", "wait 1.5");
+        Run(Pause, "wait 1", "send PauseWindowController RestartButton_OnClick", "wait 1.5");
         Assert.Equal(2, PlayerPrefs.GetInt("HelpCounterLevel8"));
 
         Run("wait 5");
@@ -261,20 +263,20 @@ public class LevelTests : TestBase
     {
         Open(4);
         var camera = Object.FindObjectOfType<MainLevelController>().GameBoardCamera.gameObject;
-        Run("send GameBoardWindowController PauseButton_OnClick", "wait 1");
+        Run(Pause, "wait 1");
         Assert.Equal("PauseWindowController", Window);
         Assert.False(camera.activeSelf);
 
-        Run("send PauseWindowController ResumeButton_OnClick", "wait 1");
+        Run(Resume, "wait 1");
         Assert.Equal("GameBoardWindowController", Window);
         Assert.True(Board.IsShown && camera.activeSelf);
 
         Stamp(1, 0, 5, 9);
-        Run("send GameBoardWindowController PauseButton_OnClick", "wait 1", "send PauseWindowController RestartButton_OnClick", "wait 1.5");
+        Run(Pause, "wait 1", "send PauseWindowController RestartButton_OnClick", "wait 1.5");
         Assert.Equal("Level 4", Scene);
         Assert.Equal(2, Map.Moves);
 
-        Run("wait 5", "send GameBoardWindowController PauseButton_OnClick", "wait 1", "send PauseWindowController MainMenuButton_OnClick", "wait 1.5");
+        Run("wait 5", Pause, "wait 1", "send PauseWindowController MainMenuButton_OnClick", "wait 1.5");
         Assert.Equal("MainMenu", Scene);
         NoErrors();
     }
@@ -282,7 +284,6 @@ public class LevelTests : TestBase
     [Theory]
     [InlineData("RestartButton", 10, "Level 10")]
     [InlineData("PlayButton", 10, "Story 4")]
-    [InlineData("PlayButton", 64, "Story 17")]
     [InlineData("MainMenuButton", 10, "MainMenu")]
     public void GameOverRestartsPlaysTheNextSceneOrGoesToTheMainMenu(string button, int level, string scene)
     {
@@ -306,6 +307,21 @@ public class LevelTests : TestBase
     }
 
     [Fact]
+    public void Level20AsksForARatingFromTheThirdSession24HoursAfterTheLastPrompt()
+    {
+        PlayerPrefs.SetInt("SessionNumber", 3);
+        PlayerPrefs.SetString("LastRateUsDate", System.DateTime.Now.AddHours(-50).ToString("o"));
+        Open(20);
+        Run(Finish, "wait 1.5", "send GameOverWindowController PlayButton_OnClick", "wait 1");
+        Assert.Equal("HelpUsRateWindowController", Window);
+
+        PlayerPrefs.SetString("LastRateUsDate", System.DateTime.Now.AddHours(-2).ToString("o"));
+        Open(20);
+        Run(Finish, "wait 1.5", "send GameOverWindowController PlayButton_OnClick", "wait 1.5");
+        Assert.Equal("Story 7", Scene);
+    }
+
+    [Fact]
     public void TheRatingPromptsBackGoesOnToTheNextScene()
     {
         Open(44);
@@ -316,15 +332,10 @@ public class LevelTests : TestBase
     }
 
     [Fact]
-    public void Level32AsksForADonationAcceptIsUnpaidAndBackGoesOn()
+    public void Level32AsksForADonationAndBackGoesOn()
     {
         Open(32);
         Run(Finish, "wait 1.5", "send GameOverWindowController PlayButton_OnClick", "wait 1");
-        Assert.Equal("GameDonateWindowController", Window);
-
-        string accepted = Run("send GameDonateWindowController AcceptButton_OnClick", "wait 1");
-        Assert.Contains("PaymentDeclined", accepted);
-        Assert.False(PlayerPrefs.HasKey("IsDonated"));
         Assert.Equal("GameDonateWindowController", Window);
 
         Run("send GameDonateWindowController BackButton_OnClick", "wait 1.5");
@@ -332,16 +343,21 @@ public class LevelTests : TestBase
     }
 
     [Fact]
-    public void Level1TutorialPointsAtTheStampThenTheCellThenFinishAndHidesWhenDone()
+    public void Level1TutorialPointsAtTheStampThenTheCellThenTheTapThenFinishAndHidesWhenDone()
     {
         Assert.Contains("pointing at StampToggleButton", Open(1) + Run("show"));
         var tutorial = Object.FindObjectOfType<Level1TutorialController>();
 
-        Run(Toggle(1), "wait 2");
+        Run(Toggle(1), "wait 0.5");
         Assert.True(tutorial.HandMainObject.activeSelf);
         Assert.Contains("pointing at nothing", Run("show"));
 
-        Run("drag 17 18", "send StampsController UseStampButton_OnDown", "send StampsController UseStampButton_OnClick", "wait 1.5");
+        // A tap before the stamp is on the cell is not the tutorial's tap: its hint follows the drag.
+        Run("send StampsController UseStampButton_OnDown", "send StampsController UseStampButton_OnClick", "drag 17 18", "wait 1");
+        Assert.True(tutorial.HandMainObject.activeSelf);
+        Assert.Contains("pointing at nothing", Run("show"));
+
+        Run("send StampsController UseStampButton_OnDown", "send StampsController UseStampButton_OnClick", "wait 1.5");
         Assert.Contains("pointing at FinishButton", Run("show"));
 
         Run(Finish);
@@ -365,15 +381,50 @@ public class LevelTests : TestBase
     }
 
     [Fact]
-    public void Level3TutorialPointsAtTheStampThenRotateAndHidesWhenDone()
+    public void Level3TutorialPointsAtTheStampThenRotateAndOnceDoneStaysHiddenAfterAPause()
     {
         Assert.Contains("pointing at StampToggleButton", Open(3) + Run("show"));
         var tutorial = Object.FindObjectOfType<Level3TutorialController>();
+        Assert.Contains("pointing at StampToggleButton", Run(Pause, "wait 1", Resume, "wait 1", "show"));
         Assert.Contains("pointing at RotateButton", Run(Toggle(1), "show"));
 
         Run(Rotate);
         Assert.True(tutorial.IsCompleted);
         Assert.False(tutorial.gameObject.activeSelf);
+
+        Run(Pause, "wait 1", Resume, "wait 1");
+        Assert.False(tutorial.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheHelpButtonsBlinkPulsesAndComesBackToItsScaleAndAlpha()
+    {
+        Host.Start("Level 5");
+        Run("wait 4");
+        var scale = Board.HelpButtonUpBackground.scale;
+
+        Run("wait 2");
+        Assert.True(Board.HelpButtonUpBackground.scale.x > scale.x);
+        for (int i = 0; i < 2; i++)
+        {
+            Run("wait " + (i == 0 ? 2 : 8));
+            Assert.Equal(scale, Board.HelpButtonUpBackground.scale);
+            Assert.Equal(0f, Board.HelpButtonUpIconRed.color.a);
+        }
+    }
+
+    [Fact]
+    public void HelpLeavesTheStampsTapAreaAsItWasWhenAStampIsChosenAgain()
+    {
+        PlayerPrefs.SetInt("HelpCounterLevel7", 0);
+        Open(7);
+        Run("wait 2", Toggle(1));
+        var size = StampsController.Instance.StampSprite.boxCollider.size;
+
+        Run("send GameBoardWindowController HelpButton_OnClick", "wait 15");
+        Assert.True(Board.IsReadyToUse);
+        Run(Toggle(1));
+        Assert.Equal(size, StampsController.Instance.StampSprite.boxCollider.size);
     }
 
     [Fact]

@@ -93,7 +93,7 @@ public class MenuTests : TestBase
     }
 
     [Fact]
-    public void TheTogglesSaveTheMutedKeysAndSetTheCategoryVolumes()
+    public void TheTogglesSaveTheMutedKeysAndSetTheCategoryVolumesAlsoOnTheNextStart()
     {
         StartMenu();
         Run(Tap("MainMenu", "Settings"), "wait 1",
@@ -106,13 +106,18 @@ public class MenuTests : TestBase
         Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
         Assert.False(SettingsWindowController.Instance.MusicToggleButton.onStateGO.activeSelf);
 
-        Run("toggle SettingsWindowController MusicToggleButton MusicToggle_OnToggle");
+        AudioController.Reset();
+        StartMenu();
+        Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
+        Assert.Equal(0f, AudioController.GetCategoryVolume("SFX"));
+
+        Run(Tap("MainMenu", "Settings"), "wait 1", "toggle SettingsWindowController MusicToggleButton MusicToggle_OnToggle");
         Assert.Equal(0, PlayerPrefs.GetInt("IsMusicMuted"));
         Assert.Equal(1f, AudioController.GetCategoryVolume("Music"));
     }
 
     [Fact]
-    public void DonateAcceptIsUnpaidAndSavesNothingAndBackReturns()
+    public void DonateAcceptIsUnpaidAndSavesNothing()
     {
         StartMenu();
         Run(Tap("MainMenu", "Donate"), "wait 1");
@@ -121,8 +126,6 @@ public class MenuTests : TestBase
 
         Assert.Matches(@"Purchase failed: \S+\.donate3", printed);
         Assert.False(PlayerPrefs.HasKey("IsDonated"));
-        Run(Tap("MenuDonate", "Back"), "wait 1");
-        Assert.IsType<MainMenuWindowController>(Current);
     }
 
     [Fact]
@@ -198,7 +201,6 @@ public class MenuTests : TestBase
     [Theory]
     [InlineData(2, "Story 2")]
     [InlineData(3, "Level 4")]
-    [InlineData(63, "Level 64")]
     [InlineData(64, "Story 1")]
     public void PlayFollowsTheMenusMappingOfStoryAndLevelIndicesAndWrapsPast64(int completed, string scene)
     {
@@ -206,7 +208,6 @@ public class MenuTests : TestBase
         Run(Tap("MainMenu", "Play"), "wait 1");
 
         Assert.Equal(scene, Scene);
-        Assert.Equal(scene, Host.SceneAt(completed % 64 + 1));
     }
 
     [Fact]

@@ -113,11 +113,11 @@ namespace Assets.Scripts.Controllers.Interface
                     var startDownScale = this.HelpButtonDownBackground.scale;
                     var _upColor = Color.white;
 
-                    // The animator drives f from 1.0 to 1.3 over 1.2 seconds. Each frame f is
-                    // added to the starting scale of the background, so every piece grows by about
-                    // 1.0 to 1.3 beyond that base. The red icons' alpha is f * 5, which is about 5
-                    // to 6.5 across that range. The icons take the background's starting scale,
-                    // not their own.
+                    // The animator drives f from 0 to 0.3 and back over 1.2 seconds each way. Each
+                    // frame f is added to the starting scale of the background, so every piece
+                    // pulses up to 0.3 beyond that base and returns to it. The red icons' alpha is
+                    // f * 5, fading in and out again. The icons take the background's starting
+                    // scale, not their own.
                     var anim = gameObject.AddComponent<Animators.FloatValueAnimator>();
                     anim.FloatValueChanged += (f) =>
                     {
@@ -132,7 +132,7 @@ namespace Assets.Scripts.Controllers.Interface
                         this.HelpButtonDownIconRed.scale = new Vector3(startDownScale.x + f, startDownScale.y + f, startDownScale.z);
                         this.HelpButtonDownIconRed.color = _upColor;
                     };
-                    anim.AnimateValue(1.0f, 1.3f, 1.2f, GoEaseType.BackIn, 2);
+                    anim.AnimateValue(0f, 0.3f, 1.2f, GoEaseType.BackIn, 2, GoLoopType.PingPong);
                 }
 
                 // Counting down only happens inside the shown-and-ready check, so the blink

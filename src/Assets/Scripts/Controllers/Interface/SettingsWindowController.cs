@@ -26,6 +26,8 @@ namespace Assets.Scripts.Controllers.Interface
             // A toggle is on while its sound plays.
             this.MusicToggleButton.IsOn = !PlayerPrefsController.Instance.GetBool("IsMusicMuted", false);
             this.SoundToggleButton.IsOn = !PlayerPrefsController.Instance.GetBool("IsSoundMuted", false);
+            AudioController.SetCategoryVolume("Music", this.MusicToggleButton.IsOn ? 1f : 0f);
+            AudioController.SetCategoryVolume("SFX", this.SoundToggleButton.IsOn ? 1f : 0f);
         }
 
         private void CreditsButton_OnClick()
