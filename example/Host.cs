@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -28,9 +27,6 @@ public static class Host
     public static void Start(string scene)
     {
         SceneManager.SceneBuilder = Build;
-        SceneManager.SceneNames = new List<string> { "MainMenu" };
-        for (int i = 1; i <= 64; i++) SceneManager.SceneNames.Add(SceneAt(i));
-        SceneManager.SceneNames.Add("Story 17");
         UnityEngine.Random.InitState(1);
         SceneManager.LoadScene(scene);
     }

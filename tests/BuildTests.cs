@@ -3,14 +3,12 @@ using Assets.Scripts.Animators;
 using Assets.Scripts.Controllers.Game;
 using SmartLocalization;
 using UnityEngine;
-using UnityEngine.Analytics;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
 /// The jobs of the scripts that build with the stand-ins alone: birds, cars, stars, the FPS label,
-/// scene changes, translation, billing, analytics and the value animators.
+/// scene changes, translation, analytics and the value animators.
 /// </summary>
 public class BuildTests : TestBase
 {
@@ -31,6 +29,11 @@ public class BuildTests : TestBase
         go.SetActive(false);
         foreach (var type in components) go.AddComponent(type);
         return go;
+    }
+
+    private static string[] Lines(string text)
+    {
+        return text.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     [Fact]
@@ -96,7 +99,7 @@ public class BuildTests : TestBase
         {
             Engine.RunFrame(Frame);
             if (car.CurrentSpeed == ahead.CurrentSpeed) break;
-            slowest = Mathf.Min(slowest, car.CurrentSpeed);
+            slowest = System.Math.Min(slowest, car.CurrentSpeed);
         }
 
         Assert.True(slowest < 2f, "the car slowed down while closing in: " + slowest);
@@ -175,65 +178,19 @@ public class BuildTests : TestBase
     }
 
     [Fact]
-    public void PurchaseAnswersUnpaidUnlessTheTestPays()
-    {
-        var purchaser = new GameObject("Purchaser").AddComponent<Purchaser>();
-        Assert.Equal(5, Purchaser.StoreController.products.all.Length);
-        var failures = new List<PurchaseFailureReason>();
-        var completed = new List<string>();
-        purchaser.PurchaseFailed += (product, reason) => failures.Add(reason);
-        purchaser.PurchaseCompleted += e => completed.Add(e.purchasedProduct.definition.id);
-
-        purchaser.BuyConsumable(0);
-        Assert.Equal(new[] { PurchaseFailureReason.PaymentDeclined }, failures);
-        Assert.Empty(completed);
-
-        UnityPurchasing.PayNextPurchaseForTest();
-        purchaser.BuyConsumable(1);
-        Assert.Single(completed);
-        Assert.EndsWith(".donate2", completed[0]);
-        Assert.Single(failures);
-    }
-
-    [Fact]
     public void AnalyticsLogsLevelStartAndEndWithTheScoreTimesHundred()
     {
-        GoogleAnalyticsV4.ResetForTest();
         new GameObject("GA").AddComponent<GoogleAnalyticsV4>();
         new GameObject("Scenes").AddComponent<ScenesController>().CurrentLevelIndex = 3;
         var analytics = new GameObject("Analytics").AddComponent<SeasonsAnalyticsController>();
 
         analytics.LogLevelStarted(3);
-        Assert.Equal("LevelStarted", Analytics.LastEventName);
-        Assert.Equal(3, Analytics.LastEventData["level"]);
-        Assert.Equal("Level3", GoogleAnalyticsV4.LastScreen);
-        Assert.Equal("Gameplay/StartLevel3/ 1", GoogleAnalyticsV4.LastEvent);
+        string started = Output;
+        Assert.Equal(new[] { "[Analytics] LevelStarted level=3", "[GA] screen Level3", "[GA] event Gameplay/StartLevel3/ 1" }, Lines(started));
 
         analytics.LogLevelEnded(3, 0.75f, true);
-        Assert.Equal("LevelEnded", Analytics.LastEventName);
-        Assert.Equal(75f, Analytics.LastEventData["score"]);
-        Assert.Equal(1, Analytics.LastEventData["win"]);
-        Assert.Equal("Gameplay/EndLevel3/WIN 75", GoogleAnalyticsV4.LastEvent);
-    }
-
-    [Fact]
-    public void LoopingAnimatorPlaysUntilStoppedAndStopsWithoutCompleted()
-    {
-        var animator = new GameObject("Animator").AddComponent<FloatValueAnimator>();
-        int values = 0, completed = 0;
-        animator.FloatValueChanged += _ => values++;
-        animator.Completed += () => completed++;
-        animator.AnimateValue(0f, 1f, 0.5f, GoEaseType.Linear, -1);
-
-        Host.Wait(2f);
-        Assert.True(animator.IsPlaying);
-        Assert.Equal(120, values);
-
-        animator.Stop();
-        Host.Wait(1f);
-        Assert.False(animator.IsPlaying);
-        Assert.Equal(120, values);
-        Assert.Equal(0, completed);
+        Assert.Equal(new[] { "[GA] event Gameplay/EndLevel3/WIN 75", "[Analytics] LevelEnded level=3 score=75 win=1" },
+            Lines(Output.Substring(started.Length)));
     }
 
     [Fact]

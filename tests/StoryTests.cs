@@ -62,7 +62,7 @@ public class StoryTests : TestBase
         var mode = StoryMode;
         Assert.Equal(4f, mode.SpeakerTextMesh.transform.localPosition.x);
         Assert.Equal(mode.Story.Dialogs[1].FillColor, mode.DialogFill.color);
-        Assert.Equal("Story3", GoogleAnalyticsV4.LastEvent.Split('/')[0]);
+        Assert.Contains("[GA] event Story3/NextButtonClick/ 1", shown);
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics: prints each custom event and keeps the last one for tests.
+// Stand-in for Unity Analytics: prints each custom event.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,30 +8,14 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        Ok
     }
 
     public static class Analytics
     {
-        /// <summary>Name of the last custom event (null if none).</summary>
-        public static string LastEventName { get; private set; }
-
-        /// <summary>Copy of the last custom event's data (null if none).</summary>
-        public static Dictionary<string, object> LastEventData { get; private set; }
-
         /// <summary>Prints e.g. "[Analytics] LevelEnded level=3 score=75 win=1".</summary>
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            LastEventName = customEventName;
-            LastEventData = eventData == null ? null : new Dictionary<string, object>(eventData);
-
             var line = new StringBuilder("[Analytics] ").Append(customEventName);
             if (eventData != null)
             {

@@ -1,12 +1,9 @@
-// Stand-in for the AudioToolkit sound manager: plays nothing, keeps category volumes and what was last played or paused.
+// Stand-in for the AudioToolkit sound manager: plays nothing, keeps category volumes, the last music played and whether it is paused.
 using System.Collections.Generic;
 
 public static class AudioController
 {
     private static readonly Dictionary<string, float> CategoryVolumes = new Dictionary<string, float>();
-
-    /// <summary>Name of the last sound or music played (null if none).</summary>
-    public static string LastPlayed { get; private set; }
 
     /// <summary>Name of the last music played with PlayMusic (null if none).</summary>
     public static string LastMusic { get; private set; }
@@ -21,9 +18,8 @@ public static class AudioController
 
     public static AudioObject Play(string audioID, float volume, float delay, float startTime)
     {
-        LastPlayed = audioID;
         IsPaused = false;
-        return new AudioObject(audioID, volume);
+        return new AudioObject();
     }
 
     public static AudioObject PlayMusic(string audioID)
@@ -53,7 +49,6 @@ public static class AudioController
     public static void Reset()
     {
         CategoryVolumes.Clear();
-        LastPlayed = null;
         LastMusic = null;
         IsPaused = false;
     }

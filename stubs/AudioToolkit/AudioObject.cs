@@ -1,13 +1,4 @@
-// Stand-in for the AudioToolkit playing-sound handle: remembers what it was asked to play.
+// Stand-in for the AudioToolkit playing-sound handle: only handed back by Play.
 public class AudioObject
 {
-    public AudioObject(string audioID, float volume)
-    {
-        this.audioID = audioID;
-        this.volume = volume;
-    }
-
-    public string audioID { get; private set; }
-
-    public float volume { get; set; }
 }

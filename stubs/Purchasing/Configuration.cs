@@ -1,5 +1,4 @@
 // Stand-in for Unity IAP's configuration: the standard module, store names, store ids and the configuration builder.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -30,25 +29,16 @@ namespace UnityEngine.Purchasing
         public const string Name = "WinRT";
     }
 
-    /// <summary>Store-specific ids of a product: (id, store) pairs.</summary>
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
+    /// <summary>Store-specific ids of a product: takes the (id, store) pairs and keeps none.</summary>
+    public class IDs : IEnumerable
     {
-        private readonly List<KeyValuePair<string, string>> _ids = new List<KeyValuePair<string, string>>();
-
         public void Add(string id, params string[] stores)
         {
-            foreach (string store in stores)
-                _ids.Add(new KeyValuePair<string, string>(id, store));
-        }
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
-        {
-            return _ids.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return GetEnumerator();
+            yield break;
         }
     }
 
@@ -71,26 +61,21 @@ namespace UnityEngine.Purchasing
 
         public T Configure<T>() where T : IStoreConfiguration
         {
-            if (_configuration is T)
-                return (T)(object)_configuration;
-            throw new ArgumentException("No store configuration of type " + typeof(T).Name);
+            return (T)(object)_configuration;
         }
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            products.Add(new ProductDefinition(id, id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
 
         private class StoreConfiguration : IGooglePlayConfiguration, IMicrosoftConfiguration
         {
-            public string PublicKey { get; private set; }
-
             public bool useMockBillingSystem { get; set; }
 
             public void SetPublicKey(string key)
             {
-                PublicKey = key;
             }
         }
     }

@@ -10,12 +10,6 @@ namespace UnityEngine.Purchasing
         /// <summary>Calls listener.OnInitialized with a store holding the configured products in order.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            if (builder.products.Count == 0)
-            {
-                listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-                return;
-            }
-
             var products = new Product[builder.products.Count];
             for (int i = 0; i < products.Length; i++)
                 products[i] = new Product(builder.products[i]);
@@ -43,12 +37,6 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                if (product == null || Array.IndexOf(products.all, product) < 0 || !product.availableToPurchase)
-                {
-                    _listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-                    return;
-                }
-
                 if (!_payNextPurchase)
                 {
                     _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
@@ -65,9 +53,7 @@ namespace UnityEngine.Purchasing
         {
             public T GetExtension<T>() where T : IStoreExtension
             {
-                if (this is T)
-                    return (T)(object)this;
-                throw new ArgumentException("No store extension of type " + typeof(T).Name);
+                return (T)(object)this;
             }
 
             /// <summary>Purchases are never deferred here, so the listener is only kept.</summary>

@@ -61,17 +61,14 @@ namespace SmartLocalization
             {
                 string code = Path.GetFileNameWithoutExtension(file);
                 string englishName = code;
-                string nativeName = code;
                 try
                 {
-                    var culture = new CultureInfo(code);
-                    englishName = culture.EnglishName;
-                    nativeName = culture.NativeName;
+                    englishName = new CultureInfo(code).EnglishName;
                 }
                 catch (CultureNotFoundException)
                 {
                 }
-                languages.Add(new SmartCultureInfo(code, englishName, nativeName));
+                languages.Add(new SmartCultureInfo(code, englishName));
             }
             return languages;
         }

@@ -1,17 +1,15 @@
-// Stand-in for SmartLocalization's culture description: a language code with its English and native names.
+// Stand-in for SmartLocalization's culture description: a language code with its English name.
 namespace SmartLocalization
 {
     public class SmartCultureInfo
     {
         public string languageCode;
         public string englishName;
-        public string nativeName;
 
-        public SmartCultureInfo(string languageCode, string englishName, string nativeName)
+        public SmartCultureInfo(string languageCode, string englishName)
         {
             this.languageCode = languageCode;
             this.englishName = englishName;
-            this.nativeName = nativeName;
         }
     }
 }

@@ -10,11 +10,10 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> Objects = new List<GameObject>();
         private static readonly List<Component> Components = new List<Component>();
-        private static readonly List<Object> DestroyQueue = new List<Object>();
 
         internal static bool Loading;
 
-        /// <summary>Runs one frame of the given length: Start where due, Update, OnGUI, then destruction and a pending load.</summary>
+        /// <summary>Runs one frame of the given length: Start where due, Update, OnGUI, then a pending load.</summary>
         public static void RunFrame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
@@ -37,9 +36,6 @@ namespace UnityEngine
             foreach (var c in Components.ToArray())
                 if (c is MonoBehaviour mb && mb.Started && Runs(mb)) Call(mb, "OnGUI");
 
-            foreach (var o in DestroyQueue.ToArray()) DestroyNow(o);
-            DestroyQueue.Clear();
-
             if (Application.PendingLevel != null)
             {
                 var level = Application.PendingLevel;
@@ -50,7 +46,7 @@ namespace UnityEngine
 
         private static bool Runs(MonoBehaviour mb)
         {
-            return mb && mb.Awoken && mb.enabled && mb.gameObject.activeInHierarchy;
+            return mb && mb.Awoken && mb.gameObject.activeInHierarchy;
         }
 
         internal static void Register(GameObject go)
@@ -102,31 +98,18 @@ namespace UnityEngine
         {
             foreach (var go in Objects.ToArray())
                 if (ReferenceEquals(go.transform.parent, null)) DestroyNow(go);
-            DestroyQueue.Clear();
         }
 
-        internal static void QueueDestroy(Object o)
-        {
-            if (o) DestroyQueue.Add(o);
-        }
-
+        /// <summary>Destroys a game object with its children and components.</summary>
         internal static void DestroyNow(Object o)
         {
-            if (!o) return;
             var go = o as GameObject;
-            if (go != null)
-            {
-                foreach (var child in go.transform.Children.ToArray()) DestroyNow(child.gameObject);
-                foreach (var c in go.Components.ToArray()) DestroyComponent(c);
-                go.transform.parent = null;
-                go.Destroyed = true;
-                Objects.Remove(go);
-            }
-            else if (o is Component c)
-            {
-                c.gameObject.Components.Remove(c);
-                DestroyComponent(c);
-            }
+            if (!go) return;
+            foreach (var child in go.transform.Children.ToArray()) DestroyNow(child.gameObject);
+            foreach (var c in go.Components.ToArray()) DestroyComponent(c);
+            go.transform.parent = null;
+            go.Destroyed = true;
+            Objects.Remove(go);
         }
 
         private static void DestroyComponent(Component c)
@@ -140,8 +123,6 @@ namespace UnityEngine
         {
             foreach (var c in Components)
                 if (c is T t && c && c.gameObject.activeInHierarchy) return t;
-            foreach (var go in Objects)
-                if (go is T t && go && go.activeInHierarchy) return t;
             return null;
         }
 
@@ -196,10 +177,9 @@ namespace UnityEngine
             PendingLevel = name;
         }
 
+        /// <summary>Loads nothing: the scripts load scenes by name.</summary>
         public static void LoadLevel(int index)
         {
-            if (index >= 0 && index < SceneManager.SceneNames.Count) PendingLevel = SceneManager.SceneNames[index];
-            else Debug.LogError("Scene with build index " + index + " couldn't be loaded.");
         }
 
         public static void OpenURL(string url)
@@ -228,9 +208,6 @@ namespace UnityEngine.SceneManagement
 
         /// <summary>The host's scene builder: creates the objects of the named scene; false when it cannot build it.</summary>
         public static Func<string, bool> SceneBuilder;
-
-        /// <summary>The host's list of scene names, for loading by index.</summary>
-        public static List<string> SceneNames = new List<string>();
 
         public static Scene GetActiveScene()
         {

@@ -88,12 +88,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
-        Backspace,
-        Tab,
-        Return,
-        Escape,
-        Space
+        Escape
     }
 
     public static class Input
@@ -170,13 +165,12 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
 
         /// <summary>Follows size and position.</summary>
         public Bounds bounds
         {
-            get { return new Bounds(transform.position + center, size); }
+            get { return new Bounds(transform.position, size); }
         }
     }
 

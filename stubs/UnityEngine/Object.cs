@@ -47,12 +47,6 @@ namespace UnityEngine
             return name + " (" + GetType().Name + ")";
         }
 
-        /// <summary>Takes effect at the end of the frame.</summary>
-        public static void Destroy(Object o)
-        {
-            Engine.QueueDestroy(o);
-        }
-
         public static void DestroyImmediate(Object o)
         {
             Engine.DestroyNow(o);
@@ -83,10 +77,6 @@ namespace UnityEngine
             transform.gameObject = this;
             Components.Add(transform);
             Engine.Register(this);
-        }
-
-        public GameObject() : this("New Game Object")
-        {
         }
 
         public GameObject gameObject
@@ -207,7 +197,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
     }
 
     public class MonoBehaviour : Behaviour
@@ -224,7 +213,6 @@ namespace UnityEngine
 
         public Vector3 localPosition;
         public Quaternion localRotation = Quaternion.identity;
-        public Vector3 localScale = Vector3.one;
 
         /// <summary>Keeps the local position.</summary>
         public Transform parent
@@ -255,12 +243,6 @@ namespace UnityEngine
         {
             get { return localRotation.eulerAngles; }
             set { localRotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return localEulerAngles; }
-            set { localEulerAngles = value; }
         }
 
         public int childCount

@@ -59,10 +59,7 @@ namespace Assets.Scripts.Animators
 
         protected abstract void OnValueChanged(T value);
 
-        /// <summary>
-        /// Protected rather than private so that a lookup by name on the subclass finds it.
-        /// </summary>
-        protected void Update()
+        private void Update()
         {
             if (!IsPlaying)
             {
