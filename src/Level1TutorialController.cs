@@ -389,13 +389,6 @@ public class Level1TutorialController : TutorialController
 
         _isStep3Completed = true;
 
-        if (!_isStep3Completed)
-        {
-            ShowHandIndicator(StampsController.Instance.StampSprite.transform.position);
-            AnimateTap();
-            return;
-        }
-
         if (!_isStep4Completed)
         {
             // Waits 1 s before pointing at Finish, giving the stamp action time to play out.
