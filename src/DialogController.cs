@@ -145,8 +145,7 @@ public class DialogController : MonoBehaviour
             _languageManager.ChangeLanguage("en-US");
         }
 
-        // The text is read once here. The speaker name is read only here, while a language change
-        // refreshes the text alone.
+        // The text and the speaker name are read here and again on each language change.
         TranslatedText = _languageManager.GetTextValue(SmartLocalizationKey);
         // Speaker keys have the form "Story." plus the enum name.
         TranslatedCharacterName = _languageManager.GetTextValue("Story." + SpeakerCharacter.ToString());
@@ -169,6 +168,7 @@ public class DialogController : MonoBehaviour
     void OnLanguageChanged(LanguageManager languageManager)
     {
         TranslatedText = languageManager.GetTextValue(SmartLocalizationKey);
+        TranslatedCharacterName = languageManager.GetTextValue("Story." + SpeakerCharacter.ToString());
     }
 
     /// <summary>
@@ -177,10 +177,11 @@ public class DialogController : MonoBehaviour
     public void Show()
     {
         // Characters are snapped to their start positions before any animator runs, so a replayed
-        // dialog begins from the same place. These lines dereference Woman and Raven before the
-        // null checks below.
-        Woman.localPosition=new Vector3(WomanMoveStartValue.x,WomanMoveStartValue.y,Woman.localPosition.z);
-        Raven.localPosition=new Vector3(RavenMoveStartValue.x,RavenMoveStartValue.y,Raven.localPosition.z);
+        // dialog begins from the same place. A character that is not assigned is skipped.
+        if (Woman)
+            Woman.localPosition=new Vector3(WomanMoveStartValue.x,WomanMoveStartValue.y,Woman.localPosition.z);
+        if (Raven)
+            Raven.localPosition=new Vector3(RavenMoveStartValue.x,RavenMoveStartValue.y,Raven.localPosition.z);
 
         // Animators from a previous Show are stopped before new ones are started.
         StopAllAnimators();

@@ -274,9 +274,14 @@ public class Level1TutorialController : TutorialController
     {
         base.UnsubscribeEvents();
 
-        // Only the finish-button handler is removed here; the three StampsController handlers
-        // added in SubscribeEvents stay attached.
         GameBoardWindowController.Instance.FinishButtonClicked -= GameBoardWindowController_FinishButtonClicked;
+        // A StampsController already destroyed with the scene is not looked up again.
+        if (StampsController.HasInstance)
+        {
+            StampsController.Instance.DragStarted -= StampsController_DragStarted;
+            StampsController.Instance.DragEnded -= StampsController_DragEnded;
+            StampsController.Instance.UseStampButtonClicked -= StampsController_UseStampButtonClicked;
+        }
     }
 
     /// <summary>
@@ -601,9 +606,9 @@ public class Level1TutorialController : TutorialController
     /// </summary>
     private void AnimateTap()
     {
-        // The tap chain reuses the wait 1, 2, 3 and 5 fields, so stopping it also stops a slide
-        // chain at those stages, but not wait 4, wait 6 or the slide itself.
-        StopTapAnimation();
+        // The tap chain reuses the wait 1, 2, 3 and 5 fields; a slide chain still running is
+        // stopped at every stage, so it no longer moves or hides the hand during the tap.
+        StopSlideAnimation();
 
         _wait1Animator = gameObject.AddComponent<FloatValueAnimator>();
         _wait1Animator.Completed += () =>

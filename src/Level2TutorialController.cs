@@ -303,6 +303,10 @@ public class Level2TutorialController : TutorialController
     protected override void UnsubscribeEvents()
     {
         base.UnsubscribeEvents();
+        if (StampsController.HasInstance)
+        {
+            StampsController.Instance.UseStampButtonClicked -= StampsController_UseStampButtonClicked;
+        }
     }
 
     #endregion

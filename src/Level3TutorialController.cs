@@ -136,5 +136,9 @@ public class Level3TutorialController : TutorialController
     protected override void UnsubscribeEvents()
     {
         base.UnsubscribeEvents();
+        if (StampsController.HasInstance)
+        {
+            StampsController.Instance.UseStampButtonClicked -= StampsController_UseStampButtonClicked;
+        }
     }
 }

@@ -27,4 +27,13 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
             return _instance;
         }
     }
+
+    /// <summary>
+    /// True while the T found by Instance is alive; reading it never finds or creates one, so it is
+    /// safe while a scene is being torn down.
+    /// </summary>
+    public static bool HasInstance
+    {
+        get { return _instance; }
+    }
 }

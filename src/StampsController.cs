@@ -247,8 +247,8 @@ public class StampsController : Singleton<StampsController>
 
         // Sprite names are "p" followed by the enum value plus one, so enum value 0 uses "p1".
         StampSprite.SetSprite("p" + (int)(stamp + 1));
-        StampSprite.transform.rotation = Quaternion.Euler(StampSprite.transform.rotation.x,
-            StampSprite.transform.rotation.y, -CurrentStamp.Rotation);
+        StampSprite.transform.rotation = Quaternion.Euler(StampSprite.transform.rotation.eulerAngles.x,
+            StampSprite.transform.rotation.eulerAngles.y, -CurrentStamp.Rotation);
         StampSprite.gameObject.SetActive(true);
         // The collider grows by 2×2 each time a stamp is set, and HideStamp shrinks it by the same
         // amount. Calls must stay paired or the size drifts.

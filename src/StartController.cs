@@ -382,8 +382,11 @@ public class StartController : MonoBehaviour
             if (ShowGameEnd1)
             {
                 ShowGameEnd1 = false;
+                // The congrats path also passed the help-us screen, so both flags are cleared.
+                ShowGameEnd2 = false;
                 // Persisting false keeps the congrats screen from reopening on the next launch.
                 PlayerPrefsController.Instance.Save("ShowGameEndCongrats", ShowGameEnd1);
+                PlayerPrefsController.Instance.Save("ShowGameEndHelp", ShowGameEnd2);
                 UIController.Instance.CloseCurrentWindow();
                 UIController.Instance.CloseCurrentWindow();
                 UIController.Instance.CloseCurrentWindow();

@@ -67,10 +67,13 @@ public class TutorialController : MonoBehaviour
                 ButtonIndicator.transform.position = target.transform.position + new Vector3(0, 2.6f, 0);
                 ButtonIndicator.FlipX = false;
 
-                // Each call adds a new animator component to this object; HideButtonIndicator
-                // stops it but does not remove it.
-                _buttonIndicatorVector3ValueAnimator = gameObject.AddComponent<Vector3ValueAnimator>();
-                _buttonIndicatorVector3ValueAnimator.Vector3ValueChanged += vector3 => { ButtonIndicator.transform.position = vector3; };
+                // The animator is added on the first call and restarted after; HideButtonIndicator
+                // stops it.
+                if (!_buttonIndicatorVector3ValueAnimator)
+                {
+                    _buttonIndicatorVector3ValueAnimator = gameObject.AddComponent<Vector3ValueAnimator>();
+                    _buttonIndicatorVector3ValueAnimator.Vector3ValueChanged += vector3 => { ButtonIndicator.transform.position = vector3; };
+                }
                 _buttonIndicatorVector3ValueAnimator.AnimateValue(
                     ButtonIndicator.transform.position,
                     ButtonIndicator.transform.position - new Vector3(0, 0.4f, 0),
@@ -85,8 +88,11 @@ public class TutorialController : MonoBehaviour
                 ButtonIndicator.transform.position = target.transform.position - new Vector3(0, 2.6f, 0);
                 ButtonIndicator.FlipX = true;
 
-                _buttonIndicatorVector3ValueAnimator = gameObject.AddComponent<Vector3ValueAnimator>();
-                _buttonIndicatorVector3ValueAnimator.Vector3ValueChanged += vector3 => { ButtonIndicator.transform.position = vector3; };
+                if (!_buttonIndicatorVector3ValueAnimator)
+                {
+                    _buttonIndicatorVector3ValueAnimator = gameObject.AddComponent<Vector3ValueAnimator>();
+                    _buttonIndicatorVector3ValueAnimator.Vector3ValueChanged += vector3 => { ButtonIndicator.transform.position = vector3; };
+                }
                 _buttonIndicatorVector3ValueAnimator.AnimateValue(
                     ButtonIndicator.transform.position,
                     ButtonIndicator.transform.position + new Vector3(0, 0.4f, 0),
@@ -139,6 +145,14 @@ public class TutorialController : MonoBehaviour
     protected virtual void GameBoardWindowController_RotateButtonClicked() { }
 
     protected virtual void GameBoardWindowController_StampToggleClicked(tk2dUIToggleButton item, Stamps stamp) { }
+
+    /// <summary>
+    /// A destroyed tutorial leaves no handler on the board window or the stamps controller.
+    /// </summary>
+    void OnDestroy()
+    {
+        UnsubscribeEvents();
+    }
 
     protected virtual void UnsubscribeEvents()
     {

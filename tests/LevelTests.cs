@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Controllers.Interface;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -394,6 +395,23 @@ public class LevelTests : TestBase
 
         Run(Pause, "wait 1", Resume, "wait 1");
         Assert.False(tutorial.gameObject.activeSelf);
+    }
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    [InlineData(3)]
+    public void ADestroyedTutorialLeavesNoHandlerOnTheStampsOrTheBoard(int level)
+    {
+        Open(level);
+        var tutorial = Object.FindObjectOfType<TutorialController>();
+        Object.DestroyImmediate(tutorial.gameObject);
+
+        foreach (var owner in new Component[] { StampsController.Instance, Board })
+            for (var type = owner.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (field.GetValue(owner) is System.Delegate handlers)
+                        Assert.DoesNotContain(handlers.GetInvocationList(), handler => handler.Target == (object)tutorial);
     }
 
     [Fact]

@@ -66,6 +66,20 @@ public class StoryTests : TestBase
     }
 
     [Fact]
+    public void ALineWhoseSceneHoldsNoRavenStillShows()
+    {
+        Host.Start("Story 3");
+        Run("wait 1");
+        var dialog = StoryMode.Story.Dialogs[1];
+        dialog.Raven = null;
+        string shown = Run(Next, "wait 2", "show");
+
+        Assert.True(dialog.gameObject.activeSelf);
+        Assert.Contains("text StoryTextMesh: " + LanguageManager.Instance.GetTextValue("Story3.Dialog2"), shown);
+        Assert.DoesNotContain("EXCEPTION", Output);
+    }
+
+    [Fact]
     public void AfterTheLastLineTheStorysLevelLoads()
     {
         Host.Start("Story 2");

@@ -724,8 +724,8 @@ namespace Assets.Scripts.Controllers.Interface
 
                 // Rotate mini stamp for runtime
                 Singleton<StampsController>.Instance.StampSprite.transform.rotation =
-                    Quaternion.Euler(Singleton<StampsController>.Instance.StampSprite.transform.rotation.x,
-                                    Singleton<StampsController>.Instance.StampSprite.transform.rotation.y,
+                    Quaternion.Euler(Singleton<StampsController>.Instance.StampSprite.transform.rotation.eulerAngles.x,
+                                    Singleton<StampsController>.Instance.StampSprite.transform.rotation.eulerAngles.y,
                                     -Singleton<StampsController>.Instance.CurrentStamp.Rotation);
 
                 // Only the selected button's icon is turned, in both its on and off states, so it
