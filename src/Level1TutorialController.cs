@@ -326,8 +326,8 @@ public class Level1TutorialController : TutorialController
     {
         base.GameBoardWindowController_StampToggleClicked(item, stamp);
 
-        // Stamps value 0 is the tutorial's stamp; toggling any other stamp resets all four steps.
-        if (stamp == 0)
+        // Stamp1 is the tutorial's stamp; toggling any other stamp resets all four steps.
+        if (stamp == Stamps.Stamp1)
         {
             if (item.IsOn)
             {

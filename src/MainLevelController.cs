@@ -88,22 +88,17 @@ public class MainLevelController : MonoBehaviour
         AudioController.SetCategoryVolume("Music", isMusicMuted ? 0f : musicVolume);
         AudioController.SetCategoryVolume("SFX", isSoundMuted ? 0f : soundVolume);
 
-        var volume = 1f;
         // All five tracks start together at full volume. The seasonal balance is then set only
         // through category volumes in AdjustMusicToMap.
-        _mainAudioObject = AudioController.Play("main", volume, 0f, 0f);
+        _mainAudioObject = AudioController.Play("main", 1f, 0f, 0f);
 
-        var volume1 = 1f;
-        _autumnAudioObject = AudioController.Play("autumn", volume1, 0f, 0f);
+        _autumnAudioObject = AudioController.Play("autumn", 1f, 0f, 0f);
 
-        var volume2 = 1f;
-        _springAudioObject = AudioController.Play("spring", volume2, 0f, 0f);
+        _springAudioObject = AudioController.Play("spring", 1f, 0f, 0f);
 
-        var volume3 = 1f;
-        _summerAudioObject = AudioController.Play("summer", volume3, 0f, 0f);
+        _summerAudioObject = AudioController.Play("summer", 1f, 0f, 0f);
 
-        var volume4 = 1f;
-        _winterAudioObject = AudioController.Play("winter", volume4, 0f, 0f);
+        _winterAudioObject = AudioController.Play("winter", 1f, 0f, 0f);
 
         #endregion
 
@@ -129,31 +124,31 @@ public class MainLevelController : MonoBehaviour
         UIController.Instance.HideBlackout(0.5f);
 
         // Starting from int.MinValue makes the loop pick the highest layer in the map.
-        var layers = int.MinValue;
+        var maxLayer = int.MinValue;
         foreach (var layer in MapController.Instance.Layers)
         {
-            if (layer > layers)
+            if (layer > maxLayer)
             {
-                layers = layer;
+                maxLayer = layer;
             }
         }
 
-        var layer1 = 0;
+        var currentLayer = 0;
         var timePerStamp = 1f;
-        var gearsValueAnimator = gameObject.AddComponent<FloatValueAnimator>();
-        gearsValueAnimator.FloatValueChanged += delegate(float f)
+        var rewindValueAnimator = gameObject.AddComponent<FloatValueAnimator>();
+        rewindValueAnimator.FloatValueChanged += delegate(float f)
         {
             // At most one layer is stepped per callback. If the value jumps past two integers in
             // one frame, the second step happens on a later callback.
-            if (f >= layer1 + 1)
+            if (f >= currentLayer + 1)
             {
                 AudioController.Play("UseStamp", 0.7f, 0f, 0f);
                 for (var i = 0; i < MapController.Instance.MapTiles.Length; i++)
                 {
                     var mapTile = MapController.Instance.MapTiles[i];
                     // Only tiles above the current layer are stepped back. A tile on layer 2
-                    // therefore moves back twice, at layer1 = 0 and layer1 = 1.
-                    if (mapTile.Layer > layer1)
+                    // therefore moves back twice, at currentLayer = 0 and currentLayer = 1.
+                    if (mapTile.Layer > currentLayer)
                     {
                         mapTile.ChangePhase(mapTile.Phase - 1, true, timePerStamp);
                     }
@@ -161,21 +156,21 @@ public class MainLevelController : MonoBehaviour
 
                 AdjustMusicToMap();
 
-                layer1++;
+                currentLayer++;
             }
         };
         // After the rewind, a one-second animator delay runs and then the game board window opens.
-        gearsValueAnimator.Completed += delegate
+        rewindValueAnimator.Completed += delegate
         {
             var dummyValueAnimator = gameObject.AddComponent<FloatValueAnimator>();
             dummyValueAnimator.Completed +=
                 delegate { UIController.Instance.OpenWindow<GameBoardWindowController>(); };
             dummyValueAnimator.AnimateValue(0f, 1f, 1f);
         };
-        // Runs the rewind from 0 to the highest layer over layers * timePerStamp * 1.1 seconds.
-        // For example, with layers = 3 it lasts 3.3 s, and tiles step back as the value passes 1,
-        // 2 and 3.
-        gearsValueAnimator.AnimateValue(0f, layers, layers * timePerStamp * 1.1f);
+        // Runs the rewind from 0 to the highest layer over maxLayer * timePerStamp * 1.1 seconds.
+        // For example, with maxLayer = 3 it lasts 3.3 s, and tiles step back as the value passes
+        // 1, 2 and 3.
+        rewindValueAnimator.AnimateValue(0f, maxLayer, maxLayer * timePerStamp * 1.1f);
 
         // The level start is logged once, when the scene starts.
         SeasonsAnalyticsController.Instance.LogLevelStarted(Singleton<ScenesController>.Instance.CurrentLevelIndex);
@@ -199,7 +194,7 @@ public class MainLevelController : MonoBehaviour
               phaseFifthCountTrees = 0,
               phaseSixthCountTrees = 0,
               phaseSeventhCountTrees = 0,
-              phaseEigthCountTrees = 0;
+              phaseEighthCountTrees = 0;
 
         for (var i = 0; i < MapController.Instance.MapTiles.Length; i++)
         {
@@ -232,7 +227,7 @@ public class MainLevelController : MonoBehaviour
                         phaseSeventhCountTrees++;
                         break;
                     case Phases.Eighth:
-                        phaseEigthCountTrees++;
+                        phaseEighthCountTrees++;
                         break;
                 }
             }
@@ -247,11 +242,11 @@ public class MainLevelController : MonoBehaviour
         phaseFifthCountTrees /= countClearTrees;
         phaseSixthCountTrees /= countClearTrees;
         phaseSeventhCountTrees /= countClearTrees;
-        phaseEigthCountTrees /= countClearTrees;
+        phaseEighthCountTrees /= countClearTrees;
 
         // Phases pair up into seasons: first and second are spring, third and fourth summer, fifth
         // and sixth autumn, seventh and eighth winter.
-        var winter = phaseSeventhCountTrees + phaseEigthCountTrees;
+        var winter = phaseSeventhCountTrees + phaseEighthCountTrees;
         var spring = phaseFirstCountTrees + phaseSecondCountTrees;
         var summer = phaseThirdCountTrees + phaseFourthCountTrees;
         var autumn = phaseFifthCountTrees + phaseSixthCountTrees;
@@ -444,7 +439,7 @@ public class MainLevelController : MonoBehaviour
             PlayerPrefsController.Instance.Save("HelpCounterLevel" + Singleton<ScenesController>.Instance.CurrentLevelIndex,
                 MapController.Instance.HelpCounter);
             PlayerPrefsController.Instance.Save("HelpButtonUsedLevel" + Singleton<ScenesController>.Instance.CurrentLevelIndex,
-                (bool)_helpUsed);
+                _helpUsed);
         }
 
         UIController.Instance.GetCurrentWindow().HideWindow();

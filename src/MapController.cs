@@ -168,6 +168,6 @@ public class MapController : Singleton<MapController>
 
         // Fraction of starting trees already changed, from 0 to 1; e.g. 8 at start and 2 left
         // gives 0.75. Returns 0 when there were no trees or more remain than at start.
-        return TreesToChangeAtStart > 0 ? (treeCounter > TreesToChangeAtStart ? 0 : 1 - ((float)treeCounter / (float)TreesToChangeAtStart)) : 0;
+        return TreesToChangeAtStart > 0 ? (treeCounter > TreesToChangeAtStart ? 0 : 1 - ((float)treeCounter / TreesToChangeAtStart)) : 0;
     }
 }

@@ -42,11 +42,11 @@ public class MapGenerator : MonoBehaviour
 				// Centres the grid on the holder: x runs left to right, y top to bottom. Example:
 				// SizeX 4 with tile width 1 gives x = -1.5, -0.5, 0.5, 1.5.
 				Tile.transform.localPosition = new Vector3 (j * Size.x - (SizeX * Size.x / 2 - 0.5f * Size.x), -i * Size.y - (-SizeY * Size.y / 2 + 0.5f * Size.y), -1);
-				MapTile _mapTile = Tile.AddComponent<MapTile> ();
-				_mapTile.TileAtlas = TileAtlas;
-				_mapTile.Phase = phase;
-				_mapTile.Scale = Size;
-				Singleton<MapController>.Instance.MapTiles [i * SizeX + j] = _mapTile;
+				MapTile mapTile = Tile.AddComponent<MapTile> ();
+				mapTile.TileAtlas = TileAtlas;
+				mapTile.Phase = phase;
+				mapTile.Scale = Size;
+				Singleton<MapController>.Instance.MapTiles [i * SizeX + j] = mapTile;
 				Singleton<MapController>.Instance.HeightMap [i * SizeX + j] = 0;
 				Singleton<MapController>.Instance.Layers [i * SizeX + j] = 0;
 			}
@@ -57,7 +57,7 @@ public class MapGenerator : MonoBehaviour
 	{
 		// EndPhase stays within 0..7. Every tile moves one phase with it, so each tile keeps its
 		// offset from the end phase.
-		if ((int)Singleton<MapController>.Instance.EndPhase < 7) {
+		if (Singleton<MapController>.Instance.EndPhase < Phases.Eighth) {
 			Singleton<MapController>.Instance.EndPhase++;
 			foreach (MapTile m in Singleton<MapController>.Instance.MapTiles) {
 				m.ChangePhase (m.Phase+1, false, 1.5f);
@@ -67,7 +67,7 @@ public class MapGenerator : MonoBehaviour
 
 	public void FinalPhaseDown ()
 	{
-		if ((int)Singleton<MapController>.Instance.EndPhase > 0) {
+		if (Singleton<MapController>.Instance.EndPhase > Phases.First) {
 			Singleton<MapController>.Instance.EndPhase--;
 			foreach (MapTile m in Singleton<MapController>.Instance.MapTiles) {
 				m.ChangePhase (m.Phase-1, false, 1.5f);
