@@ -221,11 +221,11 @@ public class Purchaser : MonoBehaviour, IStoreListener
                 OnPurchaseProcessFailedMessage("BuyProductID FAIL. Not initialized.");
             }
         }
-        catch (System.Exception FAIL)
+        catch (System.Exception exception)
         {
-            Debug.Log("BuyProductID: FAIL. Exception during purchase. " + FAIL);
+            Debug.Log("BuyProductID: FAIL. Exception during purchase. " + exception);
             m_PurchaseInProgress = false;
-            OnPurchaseProcessFailedMessage("BuyProductID: FAIL. Exception during purchase. " + FAIL);
+            OnPurchaseProcessFailedMessage("BuyProductID: FAIL. Exception during purchase. " + exception);
 
         }
 

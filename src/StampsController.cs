@@ -109,9 +109,9 @@ public class StampsController : Singleton<StampsController>
     private void StampDragItem_DragEnded()
     {
         // Restores the resting alpha of 0.9 after the drag alpha of 0.6.
-        var stType = StampColor;
-        stType.a = 0.9f;
-        StampSprite.color = stType;
+        var stampColor = StampColor;
+        stampColor.a = 0.9f;
+        StampSprite.color = stampColor;
         _stampClickLocker = false;
         // The click lock is cleared before DragEnded fires, so the next press can count as a click
         // again.
@@ -138,9 +138,9 @@ public class StampsController : Singleton<StampsController>
     /// </summary>
     private void StampDragItem_DragStarted()
     {
-        var stType = StampColor;
-        stType.a = 0.6f;
-        StampSprite.color = stType;
+        var stampColor = StampColor;
+        stampColor.a = 0.6f;
+        StampSprite.color = stampColor;
         OnDragStarted();
     }
     #endregion
@@ -238,9 +238,9 @@ public class StampsController : Singleton<StampsController>
             if (Stamps[i].StampType == stamp)
             {
                 CurrentStamp = Stamps[i];
-                var stType = StampColor;
-                stType.a = 0.9f;
-                StampSprite.color = stType;
+                var stampColor = StampColor;
+                stampColor.a = 0.9f;
+                StampSprite.color = stampColor;
                 break;
             }
         }
@@ -366,8 +366,6 @@ public class StampsController : Singleton<StampsController>
     {
         // Cells are 0.64 world units wide, with the world origin at the grid centre. With SizeX =
         // 20: x = 1.0 gives 9 + 1, then +1, so 11; x = -1.0 gives 9 - 1 = 8.
-        Vector2 result = Vector2.zero;
-
         float signX = Mathf.Sign(world.x);
         float signY = Mathf.Sign(world.y);
 
@@ -401,8 +399,7 @@ public class StampsController : Singleton<StampsController>
         {
             gridY = MapController.Instance.SizeY - 7 - (Singleton<StampsController>.Instance.CurrentStamp.Mask.Length - 1) / 2;
         }
-        result = new Vector2((int)gridX, (int)gridY);
-        return result;
+        return new Vector2((int)gridX, (int)gridY);
     }
     #endregion
     #region EventHandlers

@@ -45,17 +45,17 @@ public class StoryController : MonoBehaviour
     /// <summary>
     /// At the last dialog, this returns false with a null dialog and the index unchanged.
     /// </summary>
-    public bool Next(out DialogController Dialog)
+    public bool Next(out DialogController dialog)
     {
         if (_currentDialogIndex < Dialogs.Count - 1)
         {
             _currentDialogIndex++;
-            Dialog=Show(_currentDialogIndex);
+            dialog=Show(_currentDialogIndex);
             return true;
         }
         else
         {
-            Dialog = null;
+            dialog = null;
             return false;
         }
     }

@@ -114,8 +114,8 @@ public class StoryModeController : Singleton<StoryModeController>
                 // This handler is added to the blackout event and never removed within this class.
                 UIController.Instance.BlackoutShown += () =>
                 {
-                    var e2ValueAnimator = gameObject.AddComponent<FloatValueAnimator>();
-                    e2ValueAnimator.Completed += () =>
+                    var waitValueAnimator = gameObject.AddComponent<FloatValueAnimator>();
+                    waitValueAnimator.Completed += () =>
                     {
                         if (PlayerPrefsController.Instance.GetBool("StoryMode", false))
                         {
@@ -154,7 +154,7 @@ public class StoryModeController : Singleton<StoryModeController>
                             fValueAnimator.AnimateValue(0, 1, 0.1f);
                         }
                     };
-                    e2ValueAnimator.AnimateValue(0, 1, 0.1f);
+                    waitValueAnimator.AnimateValue(0, 1, 0.1f);
                 };
                 UIController.Instance.ShowBlackout(0.2f, 0.2f, 0.2f);
                 AudioController.PauseAll(0.25f);

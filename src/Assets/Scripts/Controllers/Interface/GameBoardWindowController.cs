@@ -46,9 +46,9 @@ namespace Assets.Scripts.Controllers.Interface
         private Animators.Vector2ValueAnimator _topBarAnchorVector2ValueAnimator;
         private Animators.Vector2ValueAnimator _bottomBarAnchorVector2ValueAnimator;
         private Animators.Vector2ValueAnimator _finishButtonAnchorVector2ValueAnimator;
-        private Animators.Vector3ValueAnimator _helpButtonVector2ValueAnimator;
+        private Animators.Vector3ValueAnimator _helpButtonVector3ValueAnimator;
         private SmartLocalization.LanguageManager _languageManager;
-        private float _rateUsBlinkTime = 2;
+        private float _helpButtonBlinkTime = 2;
 
         public event Action PauseButtonClicked;
         public event Action UndoButtonClicked;
@@ -104,14 +104,14 @@ namespace Assets.Scripts.Controllers.Interface
                 // The hint blink first fires once 2 seconds have passed, since the timer starts at
                 // 2. After that the timer is reset to 8, so it repeats every 8 seconds while the
                 // window is shown and ready.
-                if (this._rateUsBlinkTime <= 0)
+                if (this._helpButtonBlinkTime <= 0)
                 {
-                    this._rateUsBlinkTime = 8f;
+                    this._helpButtonBlinkTime = 8f;
                     // The starting scales are captured once, before the animation begins, so each
                     // frame scales from a fixed base rather than compounding.
                     var startUpScale = this.HelpButtonUpBackground.scale;
                     var startDownScale = this.HelpButtonDownBackground.scale;
-                    var _upColor = Color.white;
+                    var redIconColor = Color.white;
 
                     // The animator drives f from 0 to 0.3 and back over 1.2 seconds each way. Each
                     // frame f is added to the starting scale of the background, so every piece
@@ -121,23 +121,23 @@ namespace Assets.Scripts.Controllers.Interface
                     var anim = gameObject.AddComponent<Animators.FloatValueAnimator>();
                     anim.FloatValueChanged += (f) =>
                     {
-                        _upColor.a = f * 5f;
+                        redIconColor.a = f * 5f;
                         this.HelpButtonUpBackground.scale = new Vector3(startUpScale.x + f, startUpScale.y + f, startUpScale.z);
                         this.HelpButtonUpIcon.scale = new Vector3(startUpScale.x + f, startUpScale.y + f, startUpScale.z);
                         this.HelpButtonUpIconRed.scale = new Vector3(startUpScale.x + f, startUpScale.y + f, startUpScale.z);
-                        this.HelpButtonUpIconRed.color = _upColor;
+                        this.HelpButtonUpIconRed.color = redIconColor;
 
                         this.HelpButtonDownBackground.scale = new Vector3(startDownScale.x + f, startDownScale.y + f, startDownScale.z);
                         this.HelpButtonDownIcon.scale = new Vector3(startDownScale.x + f, startDownScale.y + f, startDownScale.z);
                         this.HelpButtonDownIconRed.scale = new Vector3(startDownScale.x + f, startDownScale.y + f, startDownScale.z);
-                        this.HelpButtonDownIconRed.color = _upColor;
+                        this.HelpButtonDownIconRed.color = redIconColor;
                     };
                     anim.AnimateValue(0f, 0.3f, 1.2f, GoEaseType.BackIn, 2, GoLoopType.PingPong);
                 }
 
                 // Counting down only happens inside the shown-and-ready check, so the blink
                 // schedule pauses while the window is hidden or animating.
-                this._rateUsBlinkTime -= Time.deltaTime;
+                this._helpButtonBlinkTime -= Time.deltaTime;
             }
 
             if (this.IsShown && this.IsReadyToUse)
@@ -166,10 +166,10 @@ namespace Assets.Scripts.Controllers.Interface
             if (Singleton<MapController>.Instance.HelpEnabled && Singleton<MapController>.Instance.HelpCounterValue <= 0)
             {
                 this.HelpButtonCollider.enabled = false;
-                this._helpButtonVector2ValueAnimator = gameObject.AddComponent<Animators.Vector3ValueAnimator>();
-                this._helpButtonVector2ValueAnimator.Vector3ValueChanged += (vector3) => this.HelpButton.transform.localPosition = vector3;
-                this._helpButtonVector2ValueAnimator.Completed += () => this.HelpButtonCollider.enabled = true;
-                this._helpButtonVector2ValueAnimator.AnimateValue(this.HelpButton.transform.localPosition,
+                this._helpButtonVector3ValueAnimator = gameObject.AddComponent<Animators.Vector3ValueAnimator>();
+                this._helpButtonVector3ValueAnimator.Vector3ValueChanged += (vector3) => this.HelpButton.transform.localPosition = vector3;
+                this._helpButtonVector3ValueAnimator.Completed += () => this.HelpButtonCollider.enabled = true;
+                this._helpButtonVector3ValueAnimator.AnimateValue(this.HelpButton.transform.localPosition,
                                                            new Vector3(this.HelpButton.transform.localPosition.x, 0f, this.HelpButton.transform.localPosition.z),
                                                            1.5f, GoEaseType.ElasticOut, 1);
 
@@ -259,16 +259,16 @@ namespace Assets.Scripts.Controllers.Interface
             var mt = Singleton<MapController>.Instance.GetMapTile((int)Singleton<StampsController>.Instance.StampPosition.x, (int)Singleton<StampsController>.Instance.StampPosition.y);
             // The drag item is moved to the tile's x and y, and keeps its own z so its draw order
             // is unchanged.
-            Singleton<StampsController>.Instance.StampDragItem.gameObject.transform.transform.localPosition = new Vector3(mt.transform.position.x, mt.transform.position.y, Singleton<StampsController>.Instance.StampDragItem.gameObject.transform.transform.position.z);
+            Singleton<StampsController>.Instance.StampDragItem.gameObject.transform.localPosition = new Vector3(mt.transform.position.x, mt.transform.position.y, Singleton<StampsController>.Instance.StampDragItem.gameObject.transform.position.z);
         }
 
         public void HideHelpButton()
         {
             // The hint button moves up to y = 3, out of view. Unlike the drop-in, the collider is
             // left as it is.
-            this._helpButtonVector2ValueAnimator = gameObject.AddComponent<Animators.Vector3ValueAnimator>();
-            this._helpButtonVector2ValueAnimator.Vector3ValueChanged += (vector3) => this.HelpButton.transform.localPosition = vector3;
-            this._helpButtonVector2ValueAnimator.AnimateValue(this.HelpButton.transform.localPosition,
+            this._helpButtonVector3ValueAnimator = gameObject.AddComponent<Animators.Vector3ValueAnimator>();
+            this._helpButtonVector3ValueAnimator.Vector3ValueChanged += (vector3) => this.HelpButton.transform.localPosition = vector3;
+            this._helpButtonVector3ValueAnimator.AnimateValue(this.HelpButton.transform.localPosition,
                                                        new Vector3(this.HelpButton.transform.localPosition.x, 3f, this.HelpButton.transform.localPosition.z),
                                                        1f, GoEaseType.ElasticOut, 1);
         }
