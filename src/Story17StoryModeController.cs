@@ -30,11 +30,11 @@ public class Story17StoryModeController : StoryModeController
             // A 0.5 s delay is followed by three parallel animations. The text bar fades out over
             // 1.25 s. The characters go from black to full colour over 2 s. The glows fade in and
             // scale up to 30× over 3.5 s.
-            FloatValueAnimator fva = gameObject.AddComponent<FloatValueAnimator>();
-            fva.Completed += () =>
+            FloatValueAnimator delayAnimator = gameObject.AddComponent<FloatValueAnimator>();
+            delayAnimator.Completed += () =>
             {
-                FloatValueAnimator fva1 = gameObject.AddComponent<FloatValueAnimator>();
-                fva1.FloatValueChanged += f =>
+                FloatValueAnimator textBarFadeAnimator = gameObject.AddComponent<FloatValueAnimator>();
+                textBarFadeAnimator.FloatValueChanged += f =>
                 {
                     Color col = TextBarTM.color;
                     col.a = f;
@@ -49,14 +49,14 @@ public class Story17StoryModeController : StoryModeController
                     col.a = f;
                     TextBarFrameS.color = col;
                 };
-                fva1.Completed += () =>
+                textBarFadeAnimator.Completed += () =>
                 {
                     TextBar.SetActive(false);
                     CloseButton.SetActive(false);
                 };
-                fva1.AnimateValue(1, 0, 1.25f, GoEaseType.SineInOut);
-                FloatValueAnimator fva2 = gameObject.AddComponent<FloatValueAnimator>();
-                fva2.FloatValueChanged += f =>
+                textBarFadeAnimator.AnimateValue(1, 0, 1.25f, GoEaseType.SineInOut);
+                FloatValueAnimator characterColorAnimator = gameObject.AddComponent<FloatValueAnimator>();
+                characterColorAnimator.FloatValueChanged += f =>
                 {
                     Color col = Color.black;
                     col.r = f;
@@ -65,9 +65,9 @@ public class Story17StoryModeController : StoryModeController
                     WomanShape.color = col;
                     RavenShape.color = col;
                 };
-                fva2.AnimateValue(0, 1, 2, GoEaseType.SineIn);
-                FloatValueAnimator fva3 = gameObject.AddComponent<FloatValueAnimator>();
-                fva3.FloatValueChanged += f =>
+                characterColorAnimator.AnimateValue(0, 1, 2, GoEaseType.SineIn);
+                FloatValueAnimator glowAnimator = gameObject.AddComponent<FloatValueAnimator>();
+                glowAnimator.FloatValueChanged += f =>
                 {
                     Color col = Color.white;
                     col.a = f;
@@ -76,7 +76,7 @@ public class Story17StoryModeController : StoryModeController
                     Glow1.scale=new Vector3(f*30,f*30,1);
                     Glow2.scale=new Vector3(f*30,f*30,1);
                 };
-                fva3.Completed += () =>
+                glowAnimator.Completed += () =>
                 {
                     // The prefs are written only after the blackout covers the screen, and the
                     // menu loads 0.1 s later. These flags choose which end screen the menu shows,
@@ -93,17 +93,17 @@ public class Story17StoryModeController : StoryModeController
                         Singleton<PlayerPrefsController>.Instance.Save("ShowGameEndCongrats", true);
                         Singleton<PlayerPrefsController>.Instance.Save("ShowGameEndHelp", false);
                     }
-                    FloatValueAnimator fva4 = gameObject.AddComponent<FloatValueAnimator>();
-                    fva4.Completed += () => Singleton<ScenesController>.Instance.LoadNextScene("MainMenu");
-                    fva4.AnimateValue(0, 1, .1f);
+                    FloatValueAnimator menuDelayAnimator = gameObject.AddComponent<FloatValueAnimator>();
+                    menuDelayAnimator.Completed += () => Singleton<ScenesController>.Instance.LoadNextScene("MainMenu");
+                    menuDelayAnimator.AnimateValue(0, 1, .1f);
                     };
                     // The blackout and the audio pause both last 0.5 s.
                     UIController.Instance.ShowBlackout(1, 0.5f, 0.5f);
                     AudioController.PauseAll(0.5f);
                 };
-                fva3.AnimateValue(0, 1, 3.5f, GoEaseType.SineIn);
+                glowAnimator.AnimateValue(0, 1, 3.5f, GoEaseType.SineIn);
             };
-            fva.AnimateValue(0, 1, .5f, GoEaseType.Linear);
+            delayAnimator.AnimateValue(0, 1, .5f, GoEaseType.Linear);
         }
         else
         {
@@ -111,24 +111,24 @@ public class Story17StoryModeController : StoryModeController
 
             // The text bar slides down to -400 px, the dialog is changed while it is off screen,
             // and the bar slides back to 230 px.
-            Vector2ValueAnimator vva = gameObject.AddComponent<Vector2ValueAnimator>();
-            vva.Vector2ValueChanged += vector2 => TextBarAnchor.AnchorOffsetPixels = vector2;
-            vva.Completed += () =>
+            Vector2ValueAnimator slideOutAnimator = gameObject.AddComponent<Vector2ValueAnimator>();
+            slideOutAnimator.Vector2ValueChanged += vector2 => TextBarAnchor.AnchorOffsetPixels = vector2;
+            slideOutAnimator.Completed += () =>
             {
                 DialogController currentDialog;
                 // The return value is ignored, because HasNext was already checked above.
                 Story.Next(out currentDialog);
                 SetDialog(currentDialog);
-                Vector2ValueAnimator vva1 = gameObject.AddComponent<Vector2ValueAnimator>();
-                vva1.Vector2ValueChanged +=
+                Vector2ValueAnimator slideInAnimator = gameObject.AddComponent<Vector2ValueAnimator>();
+                slideInAnimator.Vector2ValueChanged +=
                     vector2 => TextBarAnchor.AnchorOffsetPixels = vector2;
-                vva1.AnimateValue(
+                slideInAnimator.AnimateValue(
                     TextBarAnchor.AnchorOffsetPixels,
                     new Vector2(TextBarAnchor.AnchorOffsetPixels.x, 230),
                     0.6f,
                     GoEaseType.SineInOut);
             };
-            vva.AnimateValue(
+            slideOutAnimator.AnimateValue(
                 TextBarAnchor.AnchorOffsetPixels,
                 new Vector2(TextBarAnchor.AnchorOffsetPixels.x, -400),
                 0.6f,

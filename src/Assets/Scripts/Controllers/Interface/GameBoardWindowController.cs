@@ -368,20 +368,20 @@ namespace Assets.Scripts.Controllers.Interface
             // of that, later shows skip this block.
             if (this.ScreenInfo.gameObject.activeSelf)
             {
-                var anim2 = this.gameObject.AddComponent<Animators.FloatValueAnimator>();
-                anim2.FloatValueChanged += (f) =>
+                var captionFadeAnimator = this.gameObject.AddComponent<Animators.FloatValueAnimator>();
+                captionFadeAnimator.FloatValueChanged += (f) =>
                 {
                     var c = this.ScreenInfo.color;
                     c.a = f;
                     this.ScreenInfo.color = c;
                 };
 
-                anim2.Completed += () =>
+                captionFadeAnimator.Completed += () =>
                 {
                     this.ScreenInfo.gameObject.SetActive(false);
                 };
 
-                anim2.AnimateValue(this.ScreenInfo.color.a,
+                captionFadeAnimator.AnimateValue(this.ScreenInfo.color.a,
                                    0f, 0.5f, GoEaseType.SineInOut);
             }
 
