@@ -221,11 +221,11 @@ public class Purchaser : MonoBehaviour, IStoreListener
                 OnPurchaseProcessFailedMessage("BuyProductID FAIL. Not initialized.");
             }
         }
-        catch (System.Exception exception)
+        catch (System.Exception FAIL)
         {
-            Debug.Log("BuyProductID: FAIL. Exception during purchase. " + exception);
+            Debug.Log("BuyProductID: FAIL. Exception during purchase. " + FAIL);
             m_PurchaseInProgress = false;
-            OnPurchaseProcessFailedMessage("BuyProductID: FAIL. Exception during purchase. " + exception);
+            OnPurchaseProcessFailedMessage("BuyProductID: FAIL. Exception during purchase. " + FAIL);
 
         }
 
