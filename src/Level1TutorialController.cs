@@ -639,33 +639,5 @@ public class Level1TutorialController : TutorialController
         _wait1Animator.AnimateValue(0, 1, 0.5f);
     }
 
-    /// <summary>
-    /// Stops tap animation
-    /// </summary>
-    private void StopTapAnimation()
-    {
-        if (_wait1Animator && _wait1Animator.IsPlaying)
-        {
-            _wait1Animator.Stop();
-        }
-
-        if (_wait2Animator && _wait2Animator.IsPlaying)
-        {
-            _wait2Animator.Stop();
-        }
-
-        if (_wait3Animator && _wait3Animator.IsPlaying)
-        {
-            _wait3Animator.Stop();
-        }
-
-        if (_wait5Animator && _wait5Animator.IsPlaying)
-        {
-            _wait5Animator.Stop();
-        }
-
-        HandAnimator.Stop();
-        Hand.SetSprite("hand1");
-    }
     #endregion
 }
